@@ -1,0 +1,114 @@
+using System.IO;
+using System.IO.Compression;
+using System;
+using System.Drawing;
+using System.Xml.Serialization;
+using System.Security.Cryptography;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography.X509Certificates;
+using System.Drawing.Printing;
+using System.Windows.Forms;
+using System.Security.AccessControl;
+
+namespace SHBD
+{
+    public class SHBDFile
+    {
+        public static void ConvertToPNG(string LoadPath)
+        {
+            // TrimEnd strips any trailing run of the characters s, h, b, d, not the literal
+            // suffix, so a name ending in one of those letters before ".shbd" loses them too.
+            if (File.Exists(LoadPath.TrimEnd("shbd".ToCharArray()) + "png"))
+                File.Move(LoadPath.TrimEnd("shbd".ToCharArray()) + "png", @"C:\KEBackups\" + System.IO.Path.GetFileNameWithoutExtension(LoadPath.TrimEnd("shbd".ToCharArray()) + "png") + DateTime.Now.ToString("dd-MM-yyyy.hh-mm-ss-fff") + ".png");
+            Bitmap RetVal;
+            using (BinaryReader READER = new BinaryReader(File.Open(LoadPath, FileMode.Open, FileAccess.Read)))
+            {
+                // The header is two little-endian 32-bit values, width then height, followed by
+                // Width*Height bytes.
+                uint Width = READER.ReadUInt32();
+                uint Height = READER.ReadUInt32();
+
+                // Each source byte becomes an 8-pixel-wide run, so a 256-wide file yields a
+                // 2048-wide image.
+                RetVal = new Bitmap((int)Width * 8, (int)Height);
+
+                // Rows are stored bottom-up, so the first row read fills the last image row.
+                for (int Y = (int)Height - 1; Y >= 0; Y--)
+                    for (int X = 0; X < Width; X++)
+                    {
+                        byte PIXEL = READER.ReadByte();
+
+                        for (int OFFSET = 0; OFFSET < 8; OFFSET++)
+                            RetVal.SetPixel(X * 8 + OFFSET, Y, GetPixelColor(PIXEL));
+                    }
+            }
+
+            using (FileStream fs = (File.Create(LoadPath.TrimEnd("shbd".ToCharArray()) + "png")))
+                RetVal.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+        }
+        private static Color GetPixelColor(byte Code)
+        {
+            // Codes of 175 and above have the product negated before becoming ARGB; the result
+            // carries no explicit alpha from the code itself.
+            return (Code >= 175) ? Color.FromArgb(0x808080 * Code * -1) : Color.FromArgb(0x808080 * Code);
+        }
+        public static void ConvertToSHBD(string LoadPath)
+        {
+            if (File.Exists(LoadPath.TrimEnd("png".ToCharArray()) + "shbd"))
+                File.Move(LoadPath.TrimEnd("png".ToCharArray()) + "shbd", @"C:\KEBackups\" + System.IO.Path.GetFileNameWithoutExtension(LoadPath.TrimEnd("png".ToCharArray()) + "shbd") + DateTime.Now.ToString("dd-MM-yyyy.hh-mm-ss-fff") + ".shbd");
+
+            Bitmap img = new Bitmap(LoadPath);
+            // Shrinks by 8 in each direction, reversing the horizontal widening done on export.
+            img = ResizeImage(img, new Size { Height = img.Height / 8, Width = img.Width /8 });
+
+            using (FileStream fs = (File.Create(@"C:\Users\User1\Desktop\RouN2.png")))
+                img.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+
+            Bitmap OutImage = new Bitmap(2048, 256); // BASE OBJECT
+
+            // Draws the shrunk image at x = 0, 256, ..., 1792, giving eight copies across the
+            // 2048-pixel base.
+            for (int X = 0; X < 2048; X += 256)
+            {
+                Graphics graph = Graphics.FromImage(OutImage);
+                graph.DrawImage(img, new Point(X, 0));
+            }
+            using (FileStream fs = (File.Create(@"C:\Users\User1\Desktop\RouN3.png")))
+                OutImage.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+        }
+        public static void CopyRegionIntoImage(Bitmap srcBitmap, Rectangle srcRegion, ref Bitmap destBitmap, Rectangle destRegion)
+        {
+            using (Graphics grD = Graphics.FromImage(destBitmap))
+            {
+                // Both rectangles are in pixels; a size difference between them scales the copied
+                // region.
+                grD.DrawImage(srcBitmap, destRegion, srcRegion, GraphicsUnit.Pixel);
+            }
+        }
+        public static Bitmap ResizeImage(Bitmap imgToResize, Size size)
+        {
+            try
+            {
+                Bitmap b = new Bitmap(size.Width, size.Height);
+                using (Graphics g = Graphics.FromImage((Image)b))
+                {
+                    g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                    g.DrawImage(imgToResize, 0, 0, size.Width, size.Height);
+                }
+                return b;
+            }
+            catch
+            {
+                Console.WriteLine("Bitmap could not be resized");
+                // On failure the unresized input is returned, so callers cannot tell from the
+                // result whether resizing happened.
+                return imgToResize;
+            }
+        }
+        private static int GetPixelCode(Color C)
+        {
+            return (C.ToArgb() >= 175) ? C.ToArgb() * -1 / 0x808080 : C.ToArgb() / 0x808080;
+        }
+    }
+}
