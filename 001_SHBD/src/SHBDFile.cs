@@ -59,23 +59,18 @@ namespace SHBD
                 File.Move(LoadPath.TrimEnd("png".ToCharArray()) + "shbd", @"C:\KEBackups\" + System.IO.Path.GetFileNameWithoutExtension(LoadPath.TrimEnd("png".ToCharArray()) + "shbd") + DateTime.Now.ToString("dd-MM-yyyy.hh-mm-ss-fff") + ".shbd");
 
             Bitmap img = new Bitmap(LoadPath);
-            // Shrinks by 8 in each direction, reversing the horizontal widening done on export.
-            img = ResizeImage(img, new Size { Height = img.Height / 8, Width = img.Width /8 });
-
-            using (FileStream fs = (File.Create(@"C:\Users\User1\Desktop\RouN2.png")))
-                img.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
-
-            Bitmap OutImage = new Bitmap(2048, 256); // BASE OBJECT
-
-            // Draws the shrunk image at x = 0, 256, ..., 1792, giving eight copies across the
-            // 2048-pixel base.
-            for (int X = 0; X < 2048; X += 256)
+            using (BinaryWriter WRITER = new BinaryWriter(File.Create(LoadPath.TrimEnd("png".ToCharArray()) + "shbd")))
             {
-                Graphics graph = Graphics.FromImage(OutImage);
-                graph.DrawImage(img, new Point(X, 0));
+                // The inverse of ConvertToPNG: each 8-pixel run gives back one byte.
+                uint Width = (uint)img.Width / 8;
+                uint Height = (uint)img.Height;
+                WRITER.Write(Width);
+                WRITER.Write(Height);
+
+                for (int Y = (int)Height - 1; Y >= 0; Y--)
+                    for (int X = 0; X < Width; X++)
+                        WRITER.Write((byte)GetPixelCode(img.GetPixel(X * 8, Y)));
             }
-            using (FileStream fs = (File.Create(@"C:\Users\User1\Desktop\RouN3.png")))
-                OutImage.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
         }
         public static void CopyRegionIntoImage(Bitmap srcBitmap, Rectangle srcRegion, ref Bitmap destBitmap, Rectangle destRegion)
         {
@@ -108,7 +103,7 @@ namespace SHBD
         }
         private static int GetPixelCode(Color C)
         {
-            return (C.ToArgb() >= 175) ? C.ToArgb() * -1 / 0x808080 : C.ToArgb() / 0x808080;
+            return (C.ToArgb() < 0) ? C.ToArgb() * -1 / 0x808080 : C.ToArgb() / 0x808080;
         }
     }
 }
