@@ -58,7 +58,7 @@ namespace SHBD
             if (File.Exists(LoadPath.TrimEnd("png".ToCharArray()) + "shbd"))
                 File.Move(LoadPath.TrimEnd("png".ToCharArray()) + "shbd", @"C:\KEBackups\" + System.IO.Path.GetFileNameWithoutExtension(LoadPath.TrimEnd("png".ToCharArray()) + "shbd") + DateTime.Now.ToString("dd-MM-yyyy.hh-mm-ss-fff") + ".shbd");
 
-            Bitmap img = new Bitmap(LoadPath);
+            using (Bitmap img = new Bitmap(LoadPath))
             using (BinaryWriter WRITER = new BinaryWriter(File.Create(LoadPath.TrimEnd("png".ToCharArray()) + "shbd")))
             {
                 // The inverse of ConvertToPNG: each 8-pixel run gives back one byte.

@@ -28,74 +28,75 @@ namespace SHMD
         {
             // Every line is read in this fixed order, mirroring Write. A file that ends early
             // makes ReadLine return null, and the next Split throws.
-            StreamReader SW = new StreamReader(File.OpenRead(LoadPath));
-            FileHeader = SW.ReadLine();
-            // Count lines look like "Sky 3 ". Token 1 is the number of raw lines that follow, each
-            // kept verbatim.
-            int SkyCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
-            for (int i = 0; i < SkyCount; i++)
+            using (StreamReader SW = new StreamReader(File.OpenRead(LoadPath)))
             {
-                Sky.Add(SW.ReadLine());
-            }
-            int WaterCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
-            for (int i = 0; i < WaterCount; i++)
-            {
-                Water.Add(SW.ReadLine());
-            }
-            int GroundObjectCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
-            for (int i = 0; i < GroundObjectCount; i++)
-            {
-                GroundObject.Add(SW.ReadLine());
-            }
-            // Write ends these lines with a space, so Split yields a trailing empty token. For
-            // example, "GlobalLight 1 1 1 " gives four entries, the last "". Write only uses the
-            // leading indices.
-            string[] GLTMP = SW.ReadLine().Split(' ');
-            for (int i = 1; i < GLTMP.Length; i++)
-            {
-                GlobalLight.Add(GLTMP[i]);
-            }
-            string[] FOGTMP = SW.ReadLine().Split(' ');
-            for (int i = 1; i < FOGTMP.Length; i++)
-            {
-                Fog.Add(FOGTMP[i]);
-            }
-            string[] BGCTMP = SW.ReadLine().Split(' ');
-            for (int i = 1; i < BGCTMP.Length; i++)
-            {
-                BackGroundColor.Add(BGCTMP[i]);
-            }
-            // Only the first value after the keyword is kept, so a frustum needs to be a single
-            // token.
-            Frustum = SW.ReadLine().Split(' ')[1];
-            string BlockName;
-            // Block headers repeat until this exact line. A header needs a name with no spaces and
-            // then a line count.
-            while ((BlockName = SW.ReadLine()) != "DataObjectLoadingEnd")
-            {
-                List<string> Block = new List<string>();
-                string BN = BlockName.Split(' ')[0];
-                int BLF = Convert.ToInt32(BlockName.Split(' ')[1]);
-                for (int i = 0; i < BLF; i++)
+                FileHeader = SW.ReadLine();
+                // Count lines look like "Sky 3 ". Token 1 is the number of raw lines that follow, each
+                // kept verbatim.
+                int SkyCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
+                for (int i = 0; i < SkyCount; i++)
                 {
-                    BlockName = SW.ReadLine();
-                    Block.Add(BlockName);
+                    Sky.Add(SW.ReadLine());
                 }
-                // A repeated block name makes Dictionary.Add throw, and no later sections are
-                // read.
-                Blocks.Add(BN, Block);
+                int WaterCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
+                for (int i = 0; i < WaterCount; i++)
+                {
+                    Water.Add(SW.ReadLine());
+                }
+                int GroundObjectCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
+                for (int i = 0; i < GroundObjectCount; i++)
+                {
+                    GroundObject.Add(SW.ReadLine());
+                }
+                // Write ends these lines with a space, so Split yields a trailing empty token. For
+                // example, "GlobalLight 1 1 1 " gives four entries, the last "". Write only uses the
+                // leading indices.
+                string[] GLTMP = SW.ReadLine().Split(' ');
+                for (int i = 1; i < GLTMP.Length; i++)
+                {
+                    GlobalLight.Add(GLTMP[i]);
+                }
+                string[] FOGTMP = SW.ReadLine().Split(' ');
+                for (int i = 1; i < FOGTMP.Length; i++)
+                {
+                    Fog.Add(FOGTMP[i]);
+                }
+                string[] BGCTMP = SW.ReadLine().Split(' ');
+                for (int i = 1; i < BGCTMP.Length; i++)
+                {
+                    BackGroundColor.Add(BGCTMP[i]);
+                }
+                // Only the first value after the keyword is kept, so a frustum needs to be a single
+                // token.
+                Frustum = SW.ReadLine().Split(' ')[1];
+                string BlockName;
+                // Block headers repeat until this exact line. A header needs a name with no spaces and
+                // then a line count.
+                while ((BlockName = SW.ReadLine()) != "DataObjectLoadingEnd")
+                {
+                    List<string> Block = new List<string>();
+                    string BN = BlockName.Split(' ')[0];
+                    int BLF = Convert.ToInt32(BlockName.Split(' ')[1]);
+                    for (int i = 0; i < BLF; i++)
+                    {
+                        BlockName = SW.ReadLine();
+                        Block.Add(BlockName);
+                    }
+                    // A repeated block name makes Dictionary.Add throw, and no later sections are
+                    // read.
+                    Blocks.Add(BN, Block);
+                }
+                string[] LTAMB = SW.ReadLine().Split(' ');
+                for (int i = 1; i < LTAMB.Length; i++)
+                {
+                    DirectionLightAmbient.Add(LTAMB[i]);
+                }
+                string[] LTDIF = SW.ReadLine().Split(' ');
+                for (int i = 1; i < LTDIF.Length; i++)
+                {
+                    DirectionLightDiffuse.Add(LTDIF[i]);
+                }
             }
-            string[] LTAMB = SW.ReadLine().Split(' ');
-            for (int i = 1; i < LTAMB.Length; i++)
-            {
-                DirectionLightAmbient.Add(LTAMB[i]);
-            }
-            string[] LTDIF = SW.ReadLine().Split(' ');
-            for (int i = 1; i < LTDIF.Length; i++)
-            {
-                DirectionLightDiffuse.Add(LTDIF[i]);
-            }
-            SW.Dispose();
         }
         /// <summary>
         /// When the target file exists, it is renamed to "&lt;path&gt;.bak" before the new content
@@ -131,44 +132,45 @@ namespace SHMD
                 }
             }
             // File.Create truncates any file still at this path.
-            StreamWriter TXT = new StreamWriter(File.Create(WritePath));
-            TXT.WriteLine(FileHeader);
-            TXT.WriteLine(string.Format("Sky {0} ", Sky.Count));
-            foreach (string i in Sky)
+            using (StreamWriter TXT = new StreamWriter(File.Create(WritePath)))
             {
-                TXT.WriteLine(i);
-            }
-            TXT.WriteLine(string.Format("Water {0} ", Water.Count));
-            foreach (string i in Water)
-            {
-                TXT.WriteLine(i);
-            }
-            TXT.WriteLine(string.Format("GroundObject {0} ", GroundObject.Count));
-            foreach (string i in GroundObject)
-            {
-                TXT.WriteLine(i);
-            }
-            // These lines need at least 3 GlobalLight entries, 4 Fog entries and 3 BackGroundColor
-            // entries, or indexing throws.
-            TXT.WriteLine(string.Format("GlobalLight {0} {1} {2} ", GlobalLight[0], GlobalLight[1], GlobalLight[2]));
-            TXT.WriteLine(string.Format("Fog {0} {1} {2} {3} ", Fog[0], Fog[1], Fog[2], Fog[3]));
-            TXT.WriteLine(string.Format("BackGroundColor {0} {1} {2} ", BackGroundColor[0], BackGroundColor[1], BackGroundColor[2]));
-            TXT.WriteLine(string.Format("Frustum {0} ", Frustum));
-            // Blocks are written in dictionary enumeration order with their current line counts,
-            // so Read can rebuild them.
-            foreach (string i in Blocks.Keys)
-            {
-                TXT.WriteLine(string.Format("{0} {1} ", i, Blocks[i].Count));
-                foreach (string j in Blocks[i])
+                TXT.WriteLine(FileHeader);
+                TXT.WriteLine(string.Format("Sky {0} ", Sky.Count));
+                foreach (string i in Sky)
                 {
-                    TXT.WriteLine(j);
+                    TXT.WriteLine(i);
                 }
+                TXT.WriteLine(string.Format("Water {0} ", Water.Count));
+                foreach (string i in Water)
+                {
+                    TXT.WriteLine(i);
+                }
+                TXT.WriteLine(string.Format("GroundObject {0} ", GroundObject.Count));
+                foreach (string i in GroundObject)
+                {
+                    TXT.WriteLine(i);
+                }
+                // These lines need at least 3 GlobalLight entries, 4 Fog entries and 3 BackGroundColor
+                // entries, or indexing throws.
+                TXT.WriteLine(string.Format("GlobalLight {0} {1} {2} ", GlobalLight[0], GlobalLight[1], GlobalLight[2]));
+                TXT.WriteLine(string.Format("Fog {0} {1} {2} {3} ", Fog[0], Fog[1], Fog[2], Fog[3]));
+                TXT.WriteLine(string.Format("BackGroundColor {0} {1} {2} ", BackGroundColor[0], BackGroundColor[1], BackGroundColor[2]));
+                TXT.WriteLine(string.Format("Frustum {0} ", Frustum));
+                // Blocks are written in dictionary enumeration order with their current line counts,
+                // so Read can rebuild them.
+                foreach (string i in Blocks.Keys)
+                {
+                    TXT.WriteLine(string.Format("{0} {1} ", i, Blocks[i].Count));
+                    foreach (string j in Blocks[i])
+                    {
+                        TXT.WriteLine(j);
+                    }
+                }
+                TXT.WriteLine("DataObjectLoadingEnd");
+                TXT.WriteLine(string.Format("DirectionLightAmbient {0} {1} {2} ", DirectionLightAmbient[0], DirectionLightAmbient[1], DirectionLightAmbient[2]));
+                TXT.WriteLine(string.Format("DirectionLightDiffuse {0} {1} {2} ", DirectionLightDiffuse[0], DirectionLightDiffuse[1], DirectionLightDiffuse[2]));
+                TXT.Flush();
             }
-            TXT.WriteLine("DataObjectLoadingEnd");
-            TXT.WriteLine(string.Format("DirectionLightAmbient {0} {1} {2} ", DirectionLightAmbient[0], DirectionLightAmbient[1], DirectionLightAmbient[2]));
-            TXT.WriteLine(string.Format("DirectionLightDiffuse {0} {1} {2} ", DirectionLightDiffuse[0], DirectionLightDiffuse[1], DirectionLightDiffuse[2]));
-            TXT.Flush();
-            TXT.Dispose();
             // After a save, later saves to the same path go through the backup branch.
             LoadPath = WritePath;
         }
