@@ -1,15 +1,7 @@
 using System.IO;
-using System.IO.Compression;
 using System;
 using System.Drawing;
-using System.Xml.Serialization;
-using System.Security.Cryptography;
-using System.Diagnostics.CodeAnalysis;
-using System.Runtime.CompilerServices;
-using System.Security.Cryptography.X509Certificates;
-using System.Drawing.Printing;
 using System.Windows.Forms;
-using System.Security.AccessControl;
 
 namespace SHBD
 {
