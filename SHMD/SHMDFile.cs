@@ -28,70 +28,70 @@ namespace SHMD
         {
             // Every line is read in this fixed order, mirroring Write. A file that ends early
             // makes ReadLine return null, and the next Split throws.
-            using (StreamReader SW = new StreamReader(File.OpenRead(LoadPath)))
+            using (StreamReader SR = new StreamReader(File.OpenRead(LoadPath)))
             {
-                FileHeader = SW.ReadLine();
+                FileHeader = SR.ReadLine();
                 // Count lines look like "Sky 3 ". Token 1 is the number of raw lines that follow, each
                 // kept verbatim.
-                int SkyCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
+                int SkyCount = Convert.ToInt32(SR.ReadLine().Split(' ')[1]);
                 for (int i = 0; i < SkyCount; i++)
                 {
-                    Sky.Add(SW.ReadLine());
+                    Sky.Add(SR.ReadLine());
                 }
-                int WaterCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
+                int WaterCount = Convert.ToInt32(SR.ReadLine().Split(' ')[1]);
                 for (int i = 0; i < WaterCount; i++)
                 {
-                    Water.Add(SW.ReadLine());
+                    Water.Add(SR.ReadLine());
                 }
-                int GroundObjectCount = Convert.ToInt32(SW.ReadLine().Split(' ')[1]);
+                int GroundObjectCount = Convert.ToInt32(SR.ReadLine().Split(' ')[1]);
                 for (int i = 0; i < GroundObjectCount; i++)
                 {
-                    GroundObject.Add(SW.ReadLine());
+                    GroundObject.Add(SR.ReadLine());
                 }
                 // Write ends these lines with a space, so Split yields a trailing empty token. For
                 // example, "GlobalLight 1 1 1 " gives four entries, the last "". Write only uses the
                 // leading indices.
-                string[] GLTMP = SW.ReadLine().Split(' ');
+                string[] GLTMP = SR.ReadLine().Split(' ');
                 for (int i = 1; i < GLTMP.Length; i++)
                 {
                     GlobalLight.Add(GLTMP[i]);
                 }
-                string[] FOGTMP = SW.ReadLine().Split(' ');
+                string[] FOGTMP = SR.ReadLine().Split(' ');
                 for (int i = 1; i < FOGTMP.Length; i++)
                 {
                     Fog.Add(FOGTMP[i]);
                 }
-                string[] BGCTMP = SW.ReadLine().Split(' ');
+                string[] BGCTMP = SR.ReadLine().Split(' ');
                 for (int i = 1; i < BGCTMP.Length; i++)
                 {
                     BackGroundColor.Add(BGCTMP[i]);
                 }
                 // Only the first value after the keyword is kept, so a frustum needs to be a single
                 // token.
-                Frustum = SW.ReadLine().Split(' ')[1];
-                string BlockName;
+                Frustum = SR.ReadLine().Split(' ')[1];
+                string Line;
                 // Block headers repeat until this exact line. A header needs a name with no spaces and
                 // then a line count.
-                while ((BlockName = SW.ReadLine()) != "DataObjectLoadingEnd")
+                while ((Line = SR.ReadLine()) != "DataObjectLoadingEnd")
                 {
                     List<string> Block = new List<string>();
-                    string BN = BlockName.Split(' ')[0];
-                    int BLF = Convert.ToInt32(BlockName.Split(' ')[1]);
-                    for (int i = 0; i < BLF; i++)
+                    string BlockName = Line.Split(' ')[0];
+                    int BlockLineCount = Convert.ToInt32(Line.Split(' ')[1]);
+                    for (int i = 0; i < BlockLineCount; i++)
                     {
-                        BlockName = SW.ReadLine();
-                        Block.Add(BlockName);
+                        Line = SR.ReadLine();
+                        Block.Add(Line);
                     }
                     // A repeated block name makes Dictionary.Add throw, and no later sections are
                     // read.
-                    Blocks.Add(BN, Block);
+                    Blocks.Add(BlockName, Block);
                 }
-                string[] LTAMB = SW.ReadLine().Split(' ');
+                string[] LTAMB = SR.ReadLine().Split(' ');
                 for (int i = 1; i < LTAMB.Length; i++)
                 {
                     DirectionLightAmbient.Add(LTAMB[i]);
                 }
-                string[] LTDIF = SW.ReadLine().Split(' ');
+                string[] LTDIF = SR.ReadLine().Split(' ');
                 for (int i = 1; i < LTDIF.Length; i++)
                 {
                     DirectionLightDiffuse.Add(LTDIF[i]);
