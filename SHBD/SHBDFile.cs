@@ -13,7 +13,7 @@ namespace SHBD
             // suffix, so a name ending in one of those letters before ".shbd" loses them too.
             if (File.Exists(LoadPath.TrimEnd("shbd".ToCharArray()) + "png"))
                 File.Move(LoadPath.TrimEnd("shbd".ToCharArray()) + "png", @"C:\KEBackups\" + System.IO.Path.GetFileNameWithoutExtension(LoadPath.TrimEnd("shbd".ToCharArray()) + "png") + DateTime.Now.ToString("dd-MM-yyyy.hh-mm-ss-fff") + ".png");
-            Bitmap RetVal;
+            Bitmap OutImage;
             using (BinaryReader READER = new BinaryReader(File.Open(LoadPath, FileMode.Open, FileAccess.Read)))
             {
                 // The header is two little-endian 32-bit values, width then height, followed by
@@ -23,7 +23,7 @@ namespace SHBD
 
                 // Each source byte becomes an 8-pixel-wide run, so a 256-wide file yields a
                 // 2048-wide image.
-                RetVal = new Bitmap((int)Width * 8, (int)Height);
+                OutImage = new Bitmap((int)Width * 8, (int)Height);
 
                 // Rows are stored bottom-up, so the first row read fills the last image row.
                 for (int Y = (int)Height - 1; Y >= 0; Y--)
@@ -32,12 +32,12 @@ namespace SHBD
                         byte PIXEL = READER.ReadByte();
 
                         for (int OFFSET = 0; OFFSET < 8; OFFSET++)
-                            RetVal.SetPixel(X * 8 + OFFSET, Y, GetPixelColor(PIXEL));
+                            OutImage.SetPixel(X * 8 + OFFSET, Y, GetPixelColor(PIXEL));
                     }
             }
 
             using (FileStream fs = (File.Create(LoadPath.TrimEnd("shbd".ToCharArray()) + "png")))
-                RetVal.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
+                OutImage.Save(fs, System.Drawing.Imaging.ImageFormat.Png);
         }
         private static Color GetPixelColor(byte Code)
         {
